@@ -281,7 +281,9 @@ namespace RoomReservationSystemForAccess
 
         private void cbColor_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-
+            // Paints the label beside the box with the chosen Colors property's value.
+            System.Reflection.PropertyInfo color = (System.Reflection.PropertyInfo)cbColor.SelectedItem;
+            lblSelectedColor.Background = new System.Windows.Media.SolidColorBrush((System.Windows.Media.Color)color.GetValue(null, null));
         }
 
         private void calReservation_SelectedDatesChanged(object sender, SelectionChangedEventArgs e)
