@@ -62,7 +62,7 @@ namespace RoomReservationSystemForAccess
                         sda.Fill(dtRoot);
 
                         // 抽出された部屋の予約一覧　転記
-                        ole_Cmd.CommandText = @"SELECT TRL.RL_ID, TRL.CompanyID, LeaderName, DeletePassword, RoomID, Format(ReservationDate,'yyyy/mm/dd') AS ReservationDate, Format(ReservationTime,'hh:nn') AS ReservationTime, Format(TimeSpan,'hh:nn') AS TimeSpan, ColorName, TR.RoomName" +
+                        ole_Cmd.CommandText = @"SELECT TRL.RL_ID, TRL.CompanyID, LeaderName, DeletePassword, RoomID, Format(TRL.ReservationDate,'yyyy/mm/dd') AS ReservationDate, Format(TRL.ReservationTime,'hh:nn') AS ReservationTime, Format(TRL.TimeSpan,'hh:nn') AS TimeSpan, ColorName, TR.RoomName" +
                                               " FROM " + global::RoomReservationSystemForAccess.Properties.Resources.CONST_TBL_RESERVATION_LIST + " AS TRL" +
                                               " RIGHT OUTER JOIN " + global::RoomReservationSystemForAccess.Properties.Resources.CONST_TBL_ROOM + " AS TR" +
                                               " ON TRL.RoomID = TR.R_ID" +

@@ -192,7 +192,7 @@ namespace RoomReservationSystemForAccess
                     {
                         using (OleDbCommand command1 = new OleDbCommand())
                         {
-                            command1.CommandText = "SELECT C_ID, CompanyName FROM " + RoomReservationSystemForAccess.Properties.Resources.CONST_TBL_COMPANY + " AS TC WHERE TC.C_ID = (SELECT MAX(C_ID) AS C_ID FROM " + RoomReservationSystemForAccess.Properties.Resources.CONST_TBL_COMPANY + " )";
+                            command1.CommandText = "SELECT C_ID, CompanyName FROM " + RoomReservationSystemForAccess.Properties.Resources.CONST_TBL_COMPANY + " AS TC WHERE TC.C_ID = (SELECT MAX(C_ID) FROM " + RoomReservationSystemForAccess.Properties.Resources.CONST_TBL_COMPANY + " )";
                             command1.Connection = connection1;
                             adapter1.SelectCommand = command1;
                             adapter1.Fill(table1);
