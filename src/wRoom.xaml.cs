@@ -159,18 +159,16 @@ namespace RoomReservationSystemForAccess
                     using (OleDbCommand command1 = new OleDbCommand())
                     {
                         command1.Connection = connection1;
-                        command1.CommandText = "SELECT COUNT(*) AS CNT FROM " + RoomReservationSystemForAccess.Properties.Resources.CONST_TBL_MEMBER + " WHERE CompanyID = ? AND M_Name = ? AND M_Password = ? AND AdminFlag = -1";
+                        command1.CommandText = "SELECT M_Password FROM " + RoomReservationSystemForAccess.Properties.Resources.CONST_TBL_MEMBER + " WHERE CompanyID = ? AND M_Name = ? AND AdminFlag = -1";
                         OleDbParameter parameter1 = new OleDbParameter("p1", this._CompanyID);
                         OleDbParameter parameter2 = new OleDbParameter("p2", this.txtAdminName.Text);
-                        OleDbParameter parameter3 = new OleDbParameter("p3", this.pbAdminPassword.Password);
                         command1.Parameters.Add(parameter1);
                         command1.Parameters.Add(parameter2);
-                        command1.Parameters.Add(parameter3);
                         adapter1.SelectCommand = command1;
                         adapter1.Fill(table1);
                     }
                 }
-                if ((table1.Rows[0]["CNT"].ToString().Length > 0) && (int.Parse(table1.Rows[0]["CNT"].ToString()) == 0))
+                if (!Array.Exists(table1.Select(), row => ConstLibrary.VerifyPassword(this.pbAdminPassword.Password, row["M_Password"].ToString())))
                 {
                     ConstLibrary.ShowErrorMessage("管理者名または管理者パスワードが違います。", "");
                     return false;

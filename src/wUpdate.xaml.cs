@@ -414,24 +414,20 @@ namespace RoomReservationSystemForAccess
 					using (System.Data.OleDb.OleDbCommand cm = new System.Data.OleDb.OleDbCommand())
 					{
 						cm.Connection = cn;
-						cm.CommandText = "SELECT COUNT(*) AS CNT FROM " + Properties.Resources.CONST_TBL_MEMBER + " WHERE CompanyID = ? AND M_Name = ? AND M_Password = ? AND AdminFlag = -1";
+						cm.CommandText = "SELECT M_Password FROM " + Properties.Resources.CONST_TBL_MEMBER + " WHERE CompanyID = ? AND M_Name = ? AND AdminFlag = -1";
 						System.Data.OleDb.OleDbParameter aps1 = new System.Data.OleDb.OleDbParameter("p1", _CompanyID);
 						System.Data.OleDb.OleDbParameter aps2 = new System.Data.OleDb.OleDbParameter("p2", this.txtAdmin.Text);
-						System.Data.OleDb.OleDbParameter aps3 = new System.Data.OleDb.OleDbParameter("p3", this.pbAdminPassword.Password);
 						cm.Parameters.Add(aps1);
 						cm.Parameters.Add(aps2);
-						cm.Parameters.Add(aps3);
 						dt.SelectCommand = cm;
 						dt.Fill(dtTable);
 					}
 
-					if (dtTable.Rows[0]["CNT"].ToString().Length > 0)
+					//保存されたハッシュのどれとも一致しなければエラー
+					if (!Array.Exists(dtTable.Select(), row => ConstLibrary.VerifyPassword(this.pbAdminPassword.Password, row["M_Password"].ToString())))
 					{
-						if(int.Parse(dtTable.Rows[0]["CNT"].ToString()) == 0)
-						{
-							ConstLibrary.ShowErrorMessage("管理者名または管理者パスワードが違います。", "");
-							return false; ;
-						}
+						ConstLibrary.ShowErrorMessage("管理者名または管理者パスワードが違います。", "");
+						return false; ;
 					}
 				}
 				catch(Exception ex)

@@ -59,7 +59,7 @@ namespace RoomReservationSystemForAccess
 					cm.Connection = cn;
 					System.Data.OleDb.OleDbParameter rAdmin1 = new System.Data.OleDb.OleDbParameter("p1", _CompanyID);
 					System.Data.OleDb.OleDbParameter rName = new System.Data.OleDb.OleDbParameter("p2", this.txtAdmin.Text.Trim());
-					System.Data.OleDb.OleDbParameter rPassword = new System.Data.OleDb.OleDbParameter("p3", this.passwordBox1.Password);
+					System.Data.OleDb.OleDbParameter rPassword = new System.Data.OleDb.OleDbParameter("p3", ConstLibrary.HashPassword(this.passwordBox1.Password));
 					System.Data.OleDb.OleDbParameter rAdminFlag = new System.Data.OleDb.OleDbParameter("p4", -1);
 					cm.CommandText = "INSERT INTO " + Properties.Resources.CONST_TBL_MEMBER + " (CompanyID, M_Name, M_Password, AdminFlag) VALUES(?, ?, ?, ?)";
 					cm.Parameters.Add(rAdmin1);
