@@ -10,7 +10,7 @@ namespace RoomReservationSystemForAccess
     {
         private DateTime _date = DateTime.Today;
         /// <summary>
-        /// -1 until GetCompanyID finds a row; the windows that use it read it through the CompanyID
+        /// -1 while GetCompanyID finds no row; the windows that use it read it through the CompanyID
         /// property.
         /// </summary>
         private int _CompanyID = -1;
@@ -79,9 +79,9 @@ namespace RoomReservationSystemForAccess
         }
 
         /// <summary>
-        /// Returns false only when the connection fails. An empty connection string returns true
-        /// without touching the buttons, and a reachable database with no company rows also returns
-        /// true but disables them.
+        /// Returns true only when a company was found. A failed connection, an empty connection
+        /// string (the buttons are left as they are) or a database with no company rows (the
+        /// buttons are disabled) returns false.
         /// </summary>
         private bool GetCompanyID()
         {
@@ -113,6 +113,7 @@ namespace RoomReservationSystemForAccess
                             }
                             else
                             {
+                                _CompanyID = -1;
                                 btnAdmin.IsEnabled = false;
                                 btnRoom.IsEnabled = false;
                                 btnReservation.IsEnabled = false;
@@ -132,7 +133,7 @@ namespace RoomReservationSystemForAccess
                 }
             }
 
-            return true;
+            return _CompanyID != -1;
         }
 
         public DateTime Date
