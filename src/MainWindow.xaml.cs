@@ -16,8 +16,7 @@ namespace RoomReservationSystemForAccess
     public partial class MainWindow : Window
     {
         /// <summary>
-        /// One TimeBar per visible room; the list is never cleared, so each reload appends another
-        /// set.
+        /// One TimeBar per visible room; each reload clears the list and builds it again.
         /// </summary>
         public List<TimeBar> tb = new List<TimeBar>();
         public OleDbDataAdapter sda = new OleDbDataAdapter();
@@ -33,8 +32,9 @@ namespace RoomReservationSystemForAccess
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             // Window_Loaded also serves as the reload path, so earlier rows, canvas children and
-            // the grid binding are reset first.
+            // the grid binding and the TimeBar list are reset first.
             _dt.Clear();
+            tb.Clear();
             this.cvsRoot.Children.Clear();
             dgList.ItemsSource = null;
 
