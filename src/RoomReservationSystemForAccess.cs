@@ -1,24 +1,15 @@
 namespace RoomReservationSystemForAccess
 {
     using System;
-    using System.CodeDom.Compiler;
-    using System.Collections.Generic;
     using System.Data;
     using System.Data.OleDb;
-    using System.Diagnostics.CodeAnalysis;
     using System.IO;
-    using System.Resources;
-    using System.Runtime;
-    using System.Runtime.CompilerServices;
-    using System.Runtime.Versioning;
-    using System.Security.Permissions;
     using System.Windows;
-    using System.Windows.Controls;
     using Microsoft.Win32;
 
     public partial class wSetting : Window
     {
-        private bool _blResisteredCompany;
+        private bool _blRegisteredCompany;
         private bool _ValidConnectionString;
         private OleDbDataAdapter sda = new OleDbDataAdapter();
         private string _strFileName = RoomReservationSystemForAccess.Properties.Resources.CONST_CONNECTION_STRING;
@@ -37,11 +28,9 @@ namespace RoomReservationSystemForAccess
             openFileDialog.CheckPathExists = true;
             openFileDialog.CheckFileExists = true;
             openFileDialog.InitialDirectory = Directory.GetCurrentDirectory();
-            bool? nullable = openFileDialog.ShowDialog();
-            bool flag = true;
-            if ((nullable.GetValueOrDefault() == flag) && nullable.HasValue)
+            if (openFileDialog.ShowDialog() == true)
             {
-                this.txtSQLServer.Text = openFileDialog.FileName;
+                this.txtAccessFile.Text = openFileDialog.FileName;
             }
         }
 
@@ -54,9 +43,9 @@ namespace RoomReservationSystemForAccess
             }
             else
             {
-                OleDbConnectionStringBuilder builder3 = new OleDbConnectionStringBuilder();
-                builder3.DataSource = this.txtSQLServer.Text;
-                builder3.Provider = RoomReservationSystemForAccess.Properties.Resources.CONST_PROVIDER;
+                OleDbConnectionStringBuilder builder = new OleDbConnectionStringBuilder();
+                builder.DataSource = this.txtAccessFile.Text;
+                builder.Provider = RoomReservationSystemForAccess.Properties.Resources.CONST_PROVIDER;
                 if (!this.GetCompanyID(false))
                 {
                     ConstLibrary.ShowErrorMessage("データベースへの登録に失敗しました。データベースの指定が正しいか確認してください。\n\n", "");
@@ -66,36 +55,36 @@ namespace RoomReservationSystemForAccess
                 {
                     try
                     {
-                        using (OleDbConnection connection4 = new OleDbConnection(builder3.ConnectionString))
+                        using (OleDbConnection connection = new OleDbConnection(builder.ConnectionString))
                         {
-                            using (OleDbCommand command5 = new OleDbCommand())
+                            using (OleDbCommand command = new OleDbCommand())
                             {
-                                command5.Connection = connection4;
-                                OleDbParameter parameter7 = new OleDbParameter("p1", this.txtCompanyName.Text);
-                                command5.Parameters.Add(parameter7);
-                                if (!this._blResisteredCompany)
+                                command.Connection = connection;
+                                OleDbParameter parameter1 = new OleDbParameter("p1", this.txtCompanyName.Text);
+                                command.Parameters.Add(parameter1);
+                                if (!this._blRegisteredCompany)
                                 {
-                                    command5.CommandText = "INSERT INTO " + RoomReservationSystemForAccess.Properties.Resources.CONST_TBL_COMPANY + "(CompanyName) VALUES(?)";
+                                    command.CommandText = "INSERT INTO " + RoomReservationSystemForAccess.Properties.Resources.CONST_TBL_COMPANY + "(CompanyName) VALUES(?)";
                                 }
                                 else
                                 {
-                                    command5.CommandText = "UPDATE " + RoomReservationSystemForAccess.Properties.Resources.CONST_TBL_COMPANY + " SET CompanyName = ? WHERE C_ID = ?";
-                                    OleDbParameter parameter8 = new OleDbParameter("p2", this._CompanyID);
-                                    command5.Parameters.Add(parameter8);
+                                    command.CommandText = "UPDATE " + RoomReservationSystemForAccess.Properties.Resources.CONST_TBL_COMPANY + " SET CompanyName = ? WHERE C_ID = ?";
+                                    OleDbParameter parameter2 = new OleDbParameter("p2", this._CompanyID);
+                                    command.Parameters.Add(parameter2);
                                 }
-                                connection4.Open();
-                                command5.ExecuteNonQuery();
-                                connection4.Close();
-                                this._blResisteredCompany = true;
+                                connection.Open();
+                                command.ExecuteNonQuery();
+                                connection.Close();
+                                this._blRegisteredCompany = true;
                                 this._ValidConnectionString = true;
                             }
                         }
-                        RoomReservationSystemForAccess.Properties.Settings.Default["AccessConnectionString"] = builder3.ConnectionString;
+                        RoomReservationSystemForAccess.Properties.Settings.Default["AccessConnectionString"] = builder.ConnectionString;
                         RoomReservationSystemForAccess.Properties.Settings.Default.Save();
                     }
-                    catch (Exception exception2)
+                    catch (Exception exception)
                     {
-                        ConstLibrary.ShowErrorMessage("データベースへの登録に失敗しました。データベースの指定が正しいか確認してください。\n\n" + exception2.Message, "");
+                        ConstLibrary.ShowErrorMessage("データベースへの登録に失敗しました。データベースの指定が正しいか確認してください。\n\n" + exception.Message, "");
                         this.DialogResult = false;
                         this._ValidConnectionString = false;
                         return;
@@ -114,9 +103,9 @@ namespace RoomReservationSystemForAccess
             string str = RoomReservationSystemForAccess.Properties.Settings.Default["AccessConnectionString"].ToString();
             if ((str != null) && this.GetCompanyID(true))
             {
-                OleDbConnectionStringBuilder builder1 = new OleDbConnectionStringBuilder();
-                builder1.ConnectionString = str;
-                this.txtSQLServer.Text = builder1.DataSource;
+                OleDbConnectionStringBuilder builder = new OleDbConnectionStringBuilder();
+                builder.ConnectionString = str;
+                this.txtAccessFile.Text = builder.DataSource;
             }
         }
 
@@ -136,9 +125,9 @@ namespace RoomReservationSystemForAccess
             }
             else
             {
-                OleDbConnectionStringBuilder builder2 = new OleDbConnectionStringBuilder();
-                builder2.DataSource = this.txtSQLServer.Text;
-                builder2.Provider = RoomReservationSystemForAccess.Properties.Resources.CONST_PROVIDER;
+                OleDbConnectionStringBuilder builder = new OleDbConnectionStringBuilder();
+                builder.DataSource = this.txtAccessFile.Text;
+                builder.Provider = RoomReservationSystemForAccess.Properties.Resources.CONST_PROVIDER;
                 if (!this.GetCompanyID(false))
                 {
                     ConstLibrary.ShowErrorMessage("Accessデータベースへのパスがおかしくないかご確認ください。", "");
@@ -146,7 +135,7 @@ namespace RoomReservationSystemForAccess
                 }
                 else
                 {
-                    RoomReservationSystemForAccess.Properties.Settings.Default["AccessConnectionString"] = builder2.ConnectionString;
+                    RoomReservationSystemForAccess.Properties.Settings.Default["AccessConnectionString"] = builder.ConnectionString;
                     RoomReservationSystemForAccess.Properties.Settings.Default.Save();
                     this.btnSaveConnectionInfo.IsEnabled = true;
                 }
@@ -155,12 +144,12 @@ namespace RoomReservationSystemForAccess
 
         private bool CheckUserInputData(bool companyName)
         {
-            if (((!this._blResisteredCompany && (this.txtCompanyName.Text.Length == 0)) && companyName) != false)
+            if (!this._blRegisteredCompany && this.txtCompanyName.Text.Length == 0 && companyName)
             {
                 ConstLibrary.ShowErrorMessage("会社名が入力されていません。", "");
                 return false;
             }
-            if (this.txtSQLServer.Text.Length == 0)
+            if (this.txtAccessFile.Text.Length == 0)
             {
                 ConstLibrary.ShowErrorMessage("Accessデータベースが指定されていません。", "");
                 return false;
@@ -173,10 +162,10 @@ namespace RoomReservationSystemForAccess
             string connectionString = string.Empty;
             if (!blInit)
             {
-                OleDbConnectionStringBuilder builder1 = new OleDbConnectionStringBuilder();
-                builder1.DataSource = this.txtSQLServer.Text;
-                builder1.Provider = RoomReservationSystemForAccess.Properties.Resources.CONST_PROVIDER;
-                connectionString = builder1.ConnectionString;
+                OleDbConnectionStringBuilder builder = new OleDbConnectionStringBuilder();
+                builder.DataSource = this.txtAccessFile.Text;
+                builder.Provider = RoomReservationSystemForAccess.Properties.Resources.CONST_PROVIDER;
+                connectionString = builder.ConnectionString;
             }
             else
             {
@@ -184,31 +173,31 @@ namespace RoomReservationSystemForAccess
             }
             if ((connectionString != null) && (connectionString.Trim().Length > 0))
             {
-                OleDbDataAdapter adapter1 = new OleDbDataAdapter();
-                DataTable table1 = new DataTable();
+                OleDbDataAdapter adapter = new OleDbDataAdapter();
+                DataTable table = new DataTable();
                 try
                 {
-                    using (OleDbConnection connection1 = new OleDbConnection(connectionString))
+                    using (OleDbConnection connection = new OleDbConnection(connectionString))
                     {
-                        using (OleDbCommand command1 = new OleDbCommand())
+                        using (OleDbCommand command = new OleDbCommand())
                         {
-                            command1.CommandText = "SELECT C_ID, CompanyName FROM " + RoomReservationSystemForAccess.Properties.Resources.CONST_TBL_COMPANY + " AS TC WHERE TC.C_ID = (SELECT MAX(C_ID) FROM " + RoomReservationSystemForAccess.Properties.Resources.CONST_TBL_COMPANY + " )";
-                            command1.Connection = connection1;
-                            adapter1.SelectCommand = command1;
-                            adapter1.Fill(table1);
-                            if (table1.Rows.Count > 0)
+                            command.CommandText = "SELECT C_ID, CompanyName FROM " + RoomReservationSystemForAccess.Properties.Resources.CONST_TBL_COMPANY + " AS TC WHERE TC.C_ID = (SELECT MAX(C_ID) FROM " + RoomReservationSystemForAccess.Properties.Resources.CONST_TBL_COMPANY + " )";
+                            command.Connection = connection;
+                            adapter.SelectCommand = command;
+                            adapter.Fill(table);
+                            if (table.Rows.Count > 0)
                             {
-                                this._CompanyID = int.Parse(table1.Rows[0]["C_ID"].ToString());
+                                this._CompanyID = int.Parse(table.Rows[0]["C_ID"].ToString());
                                 if (blInit)
                                 {
-                                    this.txtCompanyName.Text = table1.Rows[0]["CompanyName"].ToString();
+                                    this.txtCompanyName.Text = table.Rows[0]["CompanyName"].ToString();
                                 }
-                                this._blResisteredCompany = true;
+                                this._blRegisteredCompany = true;
                             }
                             else
                             {
                                 this._CompanyID = -1;
-                                this._blResisteredCompany = false;
+                                this._blRegisteredCompany = false;
                             }
                             this._ValidConnectionString = true;
                         }
@@ -217,7 +206,7 @@ namespace RoomReservationSystemForAccess
                 catch (Exception)
                 {
                     this._ValidConnectionString = false;
-                    this._blResisteredCompany = false;
+                    this._blRegisteredCompany = false;
                     return false;
                 }
             }
