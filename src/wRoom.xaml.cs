@@ -3,7 +3,6 @@ namespace RoomReservationSystemForAccess
     using System;
     using System.Data;
     using System.Data.OleDb;
-    using System.Runtime.CompilerServices;
     using System.Windows;
 
     public partial class wRoom : Window
@@ -31,61 +30,61 @@ namespace RoomReservationSystemForAccess
                 {
                     try
                     {
-                        using (OleDbConnection connection7 = new OleDbConnection(accessConnectionString))
+                        using (OleDbConnection connection = new OleDbConnection(accessConnectionString))
                         {
-                            using (OleDbCommand command9 = new OleDbCommand())
+                            using (OleDbCommand command = new OleDbCommand())
                             {
-                                command9.Connection = connection7;
-                                OleDbParameter parameter11 = new OleDbParameter("p1", this._CompanyID);
-                                OleDbParameter parameter12 = new OleDbParameter("p2", this.txtRoomName.Text.Trim());
-                                command9.CommandText = "INSERT INTO " + RoomReservationSystemForAccess.Properties.Resources.CONST_TBL_ROOM + "(CompanyID, RoomName, Visible) VALUES(?, ?, -1)";
-                                command9.Parameters.Clear();
-                                command9.Parameters.Add(parameter11);
-                                command9.Parameters.Add(parameter12);
-                                connection7.Open();
-                                command9.ExecuteNonQuery();
-                                connection7.Close();
+                                command.Connection = connection;
+                                OleDbParameter parameter1 = new OleDbParameter("p1", this._CompanyID);
+                                OleDbParameter parameter2 = new OleDbParameter("p2", this.txtRoomName.Text.Trim());
+                                command.CommandText = "INSERT INTO " + RoomReservationSystemForAccess.Properties.Resources.CONST_TBL_ROOM + "(CompanyID, RoomName, Visible) VALUES(?, ?, -1)";
+                                command.Parameters.Clear();
+                                command.Parameters.Add(parameter1);
+                                command.Parameters.Add(parameter2);
+                                connection.Open();
+                                command.ExecuteNonQuery();
+                                connection.Close();
                             }
                         }
                     }
-                    catch (Exception exception5)
+                    catch (Exception exception)
                     {
-                        ConstLibrary.ShowErrorMessage(exception5.Message, "");
+                        ConstLibrary.ShowErrorMessage(exception.Message, "");
                         this.IsEnabled = true;
                         return;
                     }
                 }
                 try
                 {
-                    using (OleDbConnection connection8 = new OleDbConnection(accessConnectionString))
+                    using (OleDbConnection connection = new OleDbConnection(accessConnectionString))
                     {
-                        using (OleDbCommand command10 = new OleDbCommand())
+                        using (OleDbCommand command = new OleDbCommand())
                         {
-                            command10.Connection = connection8;
-                            command10.CommandText = "UPDATE " + RoomReservationSystemForAccess.Properties.Resources.CONST_TBL_ROOM + " SET Visible = ? WHERE R_ID = ?";
-                            command10.Parameters.Clear();
-                            OleDbParameter parameter14 = new OleDbParameter("p4", OleDbType.Boolean, 1, "Visible");
-                            OleDbParameter parameter15 = new OleDbParameter("p5", OleDbType.Integer, 4, "R_ID");
-                            command10.Parameters.Add(parameter14);
-                            command10.Parameters.Add(parameter15);
-                            this._sda.UpdateCommand = command10;
+                            command.Connection = connection;
+                            command.CommandText = "UPDATE " + RoomReservationSystemForAccess.Properties.Resources.CONST_TBL_ROOM + " SET Visible = ? WHERE R_ID = ?";
+                            command.Parameters.Clear();
+                            OleDbParameter parameter4 = new OleDbParameter("p4", OleDbType.Boolean, 1, "Visible");
+                            OleDbParameter parameter5 = new OleDbParameter("p5", OleDbType.Integer, 4, "R_ID");
+                            command.Parameters.Add(parameter4);
+                            command.Parameters.Add(parameter5);
+                            this._sda.UpdateCommand = command;
                             this._sda.Update(this._dt);
                             this._sda.UpdateCommand = null;
                             this._dt.Rows.Clear();
                             this.dgRoom.ItemsSource = null;
-                            command10.CommandText = "SELECT * FROM " + RoomReservationSystemForAccess.Properties.Resources.CONST_TBL_ROOM + " WHERE CompanyID = ?";
-                            command10.Parameters.Clear();
-                            OleDbParameter parameter16 = new OleDbParameter("p3", this._CompanyID);
-                            command10.Parameters.Add(parameter16);
-                            this._sda.SelectCommand = command10;
+                            command.CommandText = "SELECT * FROM " + RoomReservationSystemForAccess.Properties.Resources.CONST_TBL_ROOM + " WHERE CompanyID = ?";
+                            command.Parameters.Clear();
+                            OleDbParameter parameter3 = new OleDbParameter("p3", this._CompanyID);
+                            command.Parameters.Add(parameter3);
+                            this._sda.SelectCommand = command;
                             this._sda.Fill(this._dt);
                             this.dgRoom.ItemsSource = this._dt.DefaultView;
                         }
                     }
                 }
-                catch (Exception exception6)
+                catch (Exception exception)
                 {
-                    ConstLibrary.ShowErrorMessage(exception6.Message, "");
+                    ConstLibrary.ShowErrorMessage(exception.Message, "");
                     return;
                 }
                 finally
@@ -96,7 +95,7 @@ namespace RoomReservationSystemForAccess
             }
         }
 
-        private void button1_Click(object sender, RoutedEventArgs e)
+        private void btnClose_Click(object sender, RoutedEventArgs e)
         {
             base.Close();
         }
@@ -106,32 +105,32 @@ namespace RoomReservationSystemForAccess
             string accessConnectionString = RoomReservationSystemForAccess.Properties.Settings.Default.AccessConnectionString;
             try
             {
-                using (OleDbConnection connection1 = new OleDbConnection(accessConnectionString))
+                using (OleDbConnection connection = new OleDbConnection(accessConnectionString))
                 {
-                    using (OleDbCommand command1 = new OleDbCommand())
+                    using (OleDbCommand command = new OleDbCommand())
                     {
-                        OleDbDataAdapter adapter1 = new OleDbDataAdapter();
-                        DataTable table1 = new DataTable();
-                        command1.Connection = connection1;
-                        command1.CommandText = "SELECT C_ID FROM " + RoomReservationSystemForAccess.Properties.Resources.CONST_TBL_COMPANY + " WHERE C_ID IN (SELECT MAX(C_ID) FROM " + RoomReservationSystemForAccess.Properties.Resources.CONST_TBL_COMPANY + ")";
-                        adapter1.SelectCommand = command1;
-                        adapter1.Fill(table1);
-                        if (table1.Rows.Count > 0)
+                        OleDbDataAdapter adapter = new OleDbDataAdapter();
+                        DataTable table = new DataTable();
+                        command.Connection = connection;
+                        command.CommandText = "SELECT C_ID FROM " + RoomReservationSystemForAccess.Properties.Resources.CONST_TBL_COMPANY + " WHERE C_ID IN (SELECT MAX(C_ID) FROM " + RoomReservationSystemForAccess.Properties.Resources.CONST_TBL_COMPANY + ")";
+                        adapter.SelectCommand = command;
+                        adapter.Fill(table);
+                        if (table.Rows.Count > 0)
                         {
-                            this._CompanyID = int.Parse(table1.Rows[0][0].ToString());
+                            this._CompanyID = int.Parse(table.Rows[0][0].ToString());
                         }
                         else
                         {
                             ConstLibrary.ShowErrorMessage("設定より会社名を登録してください。", "");
                             return;
                         }
-                        table1.Rows.Clear();
-                        table1.Columns.Clear();
-                        command1.CommandText = "SELECT * FROM " + RoomReservationSystemForAccess.Properties.Resources.CONST_TBL_ROOM + " WHERE CompanyID = ?";
+                        table.Rows.Clear();
+                        table.Columns.Clear();
+                        command.CommandText = "SELECT * FROM " + RoomReservationSystemForAccess.Properties.Resources.CONST_TBL_ROOM + " WHERE CompanyID = ?";
                         OleDbParameter parameter1 = new OleDbParameter("p1", this._CompanyID);
-                        command1.Parameters.Add(parameter1);
-                        this._sda.SelectCommand = command1;
-                        adapter1.Fill(this._dt);
+                        command.Parameters.Add(parameter1);
+                        this._sda.SelectCommand = command;
+                        adapter.Fill(this._dt);
                         this.dgRoom.ItemsSource = this._dt.DefaultView;
                     }
                 }
@@ -150,25 +149,25 @@ namespace RoomReservationSystemForAccess
                 ConstLibrary.ShowErrorMessage("管理者名が入力されていません。", "");
                 return false;
             }
-            OleDbDataAdapter adapter1 = new OleDbDataAdapter();
-            DataTable table1 = new DataTable();
+            OleDbDataAdapter adapter = new OleDbDataAdapter();
+            DataTable table = new DataTable();
             try
             {
-                using (OleDbConnection connection1 = new OleDbConnection(accessConnectionString))
+                using (OleDbConnection connection = new OleDbConnection(accessConnectionString))
                 {
-                    using (OleDbCommand command1 = new OleDbCommand())
+                    using (OleDbCommand command = new OleDbCommand())
                     {
-                        command1.Connection = connection1;
-                        command1.CommandText = "SELECT M_Password FROM " + RoomReservationSystemForAccess.Properties.Resources.CONST_TBL_MEMBER + " WHERE CompanyID = ? AND M_Name = ? AND AdminFlag = -1";
+                        command.Connection = connection;
+                        command.CommandText = "SELECT M_Password FROM " + RoomReservationSystemForAccess.Properties.Resources.CONST_TBL_MEMBER + " WHERE CompanyID = ? AND M_Name = ? AND AdminFlag = -1";
                         OleDbParameter parameter1 = new OleDbParameter("p1", this._CompanyID);
                         OleDbParameter parameter2 = new OleDbParameter("p2", this.txtAdminName.Text);
-                        command1.Parameters.Add(parameter1);
-                        command1.Parameters.Add(parameter2);
-                        adapter1.SelectCommand = command1;
-                        adapter1.Fill(table1);
+                        command.Parameters.Add(parameter1);
+                        command.Parameters.Add(parameter2);
+                        adapter.SelectCommand = command;
+                        adapter.Fill(table);
                     }
                 }
-                if (!Array.Exists(table1.Select(), row => ConstLibrary.VerifyPassword(this.pbAdminPassword.Password, row["M_Password"].ToString())))
+                if (!Array.Exists(table.Select(), row => ConstLibrary.VerifyPassword(this.pbAdminPassword.Password, row["M_Password"].ToString())))
                 {
                     ConstLibrary.ShowErrorMessage("管理者名または管理者パスワードが違います。", "");
                     return false;
