@@ -37,7 +37,7 @@ namespace RoomReservationSystemForAccess
 			#region 部屋コンボボックスの初期化
 			//コンボボックスの選択肢の値を設定する。
 			string strConn = Properties.Settings.Default.AccessConnectionString;
-			System.Data.OleDb.OleDbDataAdapter dt = new System.Data.OleDb.OleDbDataAdapter();
+			System.Data.OleDb.OleDbDataAdapter sda = new System.Data.OleDb.OleDbDataAdapter();
 			try
 			{
 				using (System.Data.OleDb.OleDbConnection cn = new System.Data.OleDb.OleDbConnection(strConn))
@@ -45,10 +45,10 @@ namespace RoomReservationSystemForAccess
 				{
 					cm.Connection = cn;
 					cm.CommandText = "SELECT R_ID, RoomName FROM " + Properties.Resources.CONST_TBL_ROOM + " WHERE CompanyID = ? AND Visible = -1 ORDER BY R_ID";
-						System.Data.OleDb.OleDbParameter up = new System.Data.OleDb.OleDbParameter("p1", r._dr["CompanyID"].ToString());
-					cm.Parameters.Add(up);
-					dt.SelectCommand = cm;
-					dt.Fill(_dt);
+					System.Data.OleDb.OleDbParameter p1 = new System.Data.OleDb.OleDbParameter("p1", r._dr["CompanyID"].ToString());
+					cm.Parameters.Add(p1);
+					sda.SelectCommand = cm;
+					sda.Fill(_dt);
 				}
 			}
 			catch(Exception ex)
@@ -135,7 +135,7 @@ namespace RoomReservationSystemForAccess
 			if (!CheckUserInputData())
 			{
 				this.IsEnabled = true;
-				return; ;
+				return;
 			}
 
 			//ユーザー名やパスワードなどをチェックする。
@@ -153,7 +153,7 @@ namespace RoomReservationSystemForAccess
 				using (System.Data.OleDb.OleDbConnection cn = new System.Data.OleDb.OleDbConnection(strConn))
 				using (System.Data.OleDb.OleDbCommand cm = new System.Data.OleDb.OleDbCommand())
 				{
-					System.Data.OleDb.OleDbDataAdapter dt = new System.Data.OleDb.OleDbDataAdapter();
+					System.Data.OleDb.OleDbDataAdapter sda = new System.Data.OleDb.OleDbDataAdapter();
 					System.Data.DataTable dtTable = new DataTable();
 
 					//開始時刻の作成
@@ -184,8 +184,8 @@ namespace RoomReservationSystemForAccess
 					cm.Parameters.Add(if5);
 					cm.Parameters.Add(if6);
 					cm.Parameters.Add(if7);
-					dt.SelectCommand = cm;
-					dt.Fill(dtTable);
+					sda.SelectCommand = cm;
+					sda.Fill(dtTable);
 					#endregion
 
 					if (dtTable.Rows.Count > 0)
@@ -405,7 +405,7 @@ namespace RoomReservationSystemForAccess
 			}
 			else
 			{
-				System.Data.OleDb.OleDbDataAdapter dt = new System.Data.OleDb.OleDbDataAdapter();
+				System.Data.OleDb.OleDbDataAdapter sda = new System.Data.OleDb.OleDbDataAdapter();
 				System.Data.DataTable dtTable = new DataTable();
 
 				try
@@ -419,15 +419,15 @@ namespace RoomReservationSystemForAccess
 						System.Data.OleDb.OleDbParameter aps2 = new System.Data.OleDb.OleDbParameter("p2", this.txtAdmin.Text);
 						cm.Parameters.Add(aps1);
 						cm.Parameters.Add(aps2);
-						dt.SelectCommand = cm;
-						dt.Fill(dtTable);
+						sda.SelectCommand = cm;
+						sda.Fill(dtTable);
 					}
 
 					//保存されたハッシュのどれとも一致しなければエラー
 					if (!Array.Exists(dtTable.Select(), row => ConstLibrary.VerifyPassword(this.pbAdminPassword.Password, row["M_Password"].ToString())))
 					{
 						ConstLibrary.ShowErrorMessage("管理者名または管理者パスワードが違います。", "");
-						return false; ;
+						return false;
 					}
 				}
 				catch(Exception ex)

@@ -57,12 +57,12 @@ namespace RoomReservationSystemForAccess
 				using (System.Data.OleDb.OleDbCommand cm = new System.Data.OleDb.OleDbCommand())
 				{
 					cm.Connection = cn;
-					System.Data.OleDb.OleDbParameter rAdmin1 = new System.Data.OleDb.OleDbParameter("p1", _CompanyID);
+					System.Data.OleDb.OleDbParameter rCompanyID = new System.Data.OleDb.OleDbParameter("p1", _CompanyID);
 					System.Data.OleDb.OleDbParameter rName = new System.Data.OleDb.OleDbParameter("p2", this.txtAdmin.Text.Trim());
-					System.Data.OleDb.OleDbParameter rPassword = new System.Data.OleDb.OleDbParameter("p3", ConstLibrary.HashPassword(this.passwordBox1.Password));
+					System.Data.OleDb.OleDbParameter rPassword = new System.Data.OleDb.OleDbParameter("p3", ConstLibrary.HashPassword(this.pbPassword.Password));
 					System.Data.OleDb.OleDbParameter rAdminFlag = new System.Data.OleDb.OleDbParameter("p4", -1);
 					cm.CommandText = "INSERT INTO " + Properties.Resources.CONST_TBL_MEMBER + " (CompanyID, M_Name, M_Password, AdminFlag) VALUES(?, ?, ?, ?)";
-					cm.Parameters.Add(rAdmin1);
+					cm.Parameters.Add(rCompanyID);
 					cm.Parameters.Add(rName);
 					cm.Parameters.Add(rPassword);
 					cm.Parameters.Add(rAdminFlag);
@@ -93,7 +93,7 @@ namespace RoomReservationSystemForAccess
 		bool Reload()
 		{
 			string strConn = Properties.Settings.Default.AccessConnectionString;
-			System.Data.OleDb.OleDbDataAdapter dt = new System.Data.OleDb.OleDbDataAdapter();
+			System.Data.OleDb.OleDbDataAdapter sda = new System.Data.OleDb.OleDbDataAdapter();
 			System.Data.DataTable dtTable = new DataTable();
 			try
 			{
@@ -104,8 +104,8 @@ namespace RoomReservationSystemForAccess
 					cm.CommandText = "SELECT M_ID, M_Name, AdminFlag FROM " + Properties.Resources.CONST_TBL_MEMBER + " WHERE CompanyID = ? ORDER BY M_ID";
 					System.Data.OleDb.OleDbParameter adp1 = new System.Data.OleDb.OleDbParameter("p1", _CompanyID);
 					cm.Parameters.Add(adp1);
-					dt.SelectCommand = cm;
-					dt.Fill(dtTable);
+					sda.SelectCommand = cm;
+					sda.Fill(dtTable);
 					this.dgList.ItemsSource = dtTable.DefaultView;
 				}
 			}
