@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data.OleDb;
 using System.Data;
-using System.Windows.Markup;
 using System.Windows;
 using System.Windows.Controls;
-using Microsoft.Win32;
 
 namespace RoomReservationSystemForAccess
 {
@@ -49,7 +47,7 @@ namespace RoomReservationSystemForAccess
             _CompanyID = CompanyID;
             try
             {
-                using (OleDbConnection ole_cnct = new OleDbConnection(global::RoomReservationSystemForAccess.Properties.Settings.Default.AccessConnectionString.ToString()))
+                using (OleDbConnection ole_cnct = new OleDbConnection(global::RoomReservationSystemForAccess.Properties.Settings.Default.AccessConnectionString))
                 {
                     using (OleDbCommand ole_Cmd = new OleDbCommand())
                     {
